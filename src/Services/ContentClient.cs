@@ -6,6 +6,8 @@ namespace BelveDex.Win.Services;
 
 public sealed class ContentClient
 {
+    private static string Hub => AppState.Current.Config.HubBase.TrimEnd('/');
+
     public async Task<List<MatchEvent>> LiveAsync(string apiBase) => await PageAsync(apiBase, "live").ConfigureAwait(false);
     public async Task<List<MatchEvent>> UpcomingAsync(string apiBase) => await PageAsync(apiBase, "upcoming").ConfigureAwait(false);
     public async Task<List<MatchEvent>> ResultsAsync(string apiBase) => await PageAsync(apiBase, "results").ConfigureAwait(false);
@@ -85,7 +87,7 @@ public sealed class ContentClient
             try
             {
                 using var doc = await HttpJson.GetAsync(
-                    "https://streamhub.example/v1/public/events/" + kind + "?page=1&limit=40").ConfigureAwait(false);
+                    Hub + "/v1/public/events/" + kind + "?page=1&limit=40").ConfigureAwait(false);
                 if (!doc.RootElement.TryGetProperty("data", out var data) || data.ValueKind != JsonValueKind.Array) continue;
                 foreach (var o in data.EnumerateArray())
                 {
@@ -191,7 +193,7 @@ public sealed class ContentClient
     /// </summary>
     public async Task<List<MatchEvent>> RequestsAsync()
     {
-        using var doc = await HttpJson.GetAsync("https://streamhub.example/api/match-requests?limit=40").ConfigureAwait(false);
+        using var doc = await HttpJson.GetAsync(Hub + "/api/match-requests?limit=40").ConfigureAwait(false);
         var list = new List<MatchEvent>();
         if (!doc.RootElement.TryGetProperty("data", out var data) || data.ValueKind != JsonValueKind.Array) return list;
         foreach (var o in data.EnumerateArray())
@@ -228,7 +230,7 @@ public sealed class ContentClient
     public async Task<int> RequestMatchAsync(string eventId, string eventSlug, string deviceId)
     {
         var payload = JsonSerializer.Serialize(new { event_id = eventId, event_slug = eventSlug, device_id = deviceId });
-        using var req = new HttpRequestMessage(HttpMethod.Post, "https://streamhub.example/api/match-requests");
+        using var req = new HttpRequestMessage(HttpMethod.Post, Hub + "/api/match-requests");
         req.Content = new StringContent(payload, Encoding.UTF8, "application/json");
         // The device id is sent both in the body and as a header; the header is left off when the
         // id is blank.
@@ -316,8 +318,14 @@ public sealed class ContentClient
         public string AdId { get; set; } = "";
     }
 
+    public enum AppBannerSource { None, Url, Html }
+
     public sealed class AppBannerCreative
     {
+        public AppBannerSource Source => Image.Length > 0 ? AppBannerSource.Url : Html.Length > 0 ? AppBannerSource.Html : AppBannerSource.None;
+        public string ImageURL => Image;
+        public string HtmlContent => Html;
+        public string LinkURL => ClickUrl;
         public string Image { get; set; } = "";
         public string ClickUrl { get; set; } = "";
         public string Html { get; set; } = "";
@@ -347,7 +355,7 @@ public sealed class ContentClient
         try
         {
             using var doc = await HttpJson.GetAsync(
-                "https://streamhub.example/v1/public/ads/watch-break?device=desktop&page=/watch").ConfigureAwait(false);
+                Hub + "/v1/public/ads/watch-break?device=desktop&page=/watch").ConfigureAwait(false);
             var data = doc.RootElement.TryGetProperty("data", out var d) ? d : doc.RootElement;
             br.Enabled = HttpJson.Bool(data, "enabled", true);
             br.DurationSec = HttpJson.Int(data, "duration_sec", 12);
@@ -398,7 +406,7 @@ public sealed class ContentClient
             // Quotes are removed from the id so it cannot close the hand-built JSON string early.
             var payload = "{\"ad_id\":\"" + adId.Replace("\"", "") + "\"}";
             using var doc = await HttpJson.PostAsync(
-                "https://streamhub.example/v1/public/ads/watch-break/click", payload).ConfigureAwait(false);
+                Hub + "/v1/public/ads/watch-break/click", payload).ConfigureAwait(false);
         }
         catch (Exception ex) { AppLog.Error("watch-break-click", ex); }
     }
@@ -409,7 +417,7 @@ public sealed class ContentClient
         try
         {
             using var doc = await HttpJson.GetAsync(
-                "https://streamhub.example/v1/public/ads/app-banners?device=windows").ConfigureAwait(false);
+                Hub + "/v1/public/ads/app-banners?device=windows").ConfigureAwait(false);
             var data = doc.RootElement.TryGetProperty("data", out var d) ? d : doc.RootElement;
             outB.Enabled = HttpJson.Bool(data, "enabled", true);
             outB.WindowsEnabled = HttpJson.Bool(data, "windows_enabled", true);
@@ -442,7 +450,7 @@ public sealed class ContentClient
         try
         {
             using var doc = await HttpJson.GetAsync(
-                "https://streamhub.example/v1/public/ads?zone=" + Uri.EscapeDataString(zone)).ConfigureAwait(false);
+                Hub + "/v1/public/ads?zone=" + Uri.EscapeDataString(zone)).ConfigureAwait(false);
             var data = doc.RootElement.TryGetProperty("data", out var d) ? d : doc.RootElement;
             var ad = data.TryGetProperty("ad", out var a) ? a : data;
             // For each key, the nested ad is checked before data, so an earlier key in data beats

@@ -8,7 +8,7 @@ namespace BelveDex.Win.Services;
 /// </summary>
 public sealed class WaitingRoomClient
 {
-    private string Web => "https://belvedex.com/api/admission";
+    private string Web => AppState.Current.Config.AdmissionBase.TrimEnd('/') + "/api/admission";
 
     /// <summary>
     /// Returns null instead of throwing, so callers must handle a missing result when presence
@@ -19,7 +19,7 @@ public sealed class WaitingRoomClient
         try
         {
             var body = JsonSerializer.Serialize(new { device_id = AppState.Current.Ids.DeviceId, role, platform = "win" });
-            using var doc = await HttpJson.PostAsync("https://belvedex.com/api/admission/presence", body).ConfigureAwait(false);
+            using var doc = await HttpJson.PostAsync($"{Web}/presence", body).ConfigureAwait(false);
             return ParseStats(doc.RootElement);
         }
         catch (Exception ex) { AppLog.Error("presence", ex); return null; }
@@ -30,7 +30,7 @@ public sealed class WaitingRoomClient
         try
         {
             var body = JsonSerializer.Serialize(new { device_id = AppState.Current.Ids.DeviceId });
-            using var doc = await HttpJson.PostAsync("https://belvedex.com/api/admission/presence/leave", body).ConfigureAwait(false);
+            using var doc = await HttpJson.PostAsync($"{Web}/presence/leave", body).ConfigureAwait(false);
         }
         catch (Exception ex) { AppLog.Error("presence-leave", ex); }
     }
@@ -67,7 +67,7 @@ public sealed class WaitingRoomClient
                 var flag = HttpJson.Str(c, "flag");
                 // "XX" gets no built-in flag image URL, so its flag stays empty unless the server
                 // sends one.
-                if (string.IsNullOrWhiteSpace(flag) && code != "XX") flag = $"https://flagcdn.com/w40/{code.ToLowerInvariant()}.png";
+                if (string.IsNullOrWhiteSpace(flag) && code != "XX") flag = $"{AppState.Current.Config.FlagBase}{code.ToLowerInvariant()}.png";
                 stats.Countries.Add(new VisitorCountry { Code = code, Flag = flag, Online = HttpJson.Long(c, "online") });
             }
             // The last country list that came with stats is cached in a static field shared by all
@@ -93,10 +93,10 @@ public sealed class WaitingRoomClient
     private static List<VisitorCountry> _countries = [];
     public async Task<List<VisitorCountry>> CountriesAsync()
     {
-        using var doc = await HttpJson.GetAsync("https://belvedex.com/api/visitor-countries/live?limit=12").ConfigureAwait(false);
+        using var doc = await HttpJson.GetAsync(AppState.Current.Config.AdmissionBase.TrimEnd('/') + "/api/visitor-countries/live?limit=12").ConfigureAwait(false);
         var root= doc.RootElement; var list=new List<VisitorCountry>();
         if(!root.TryGetProperty("items",out var arr)||arr.ValueKind!=JsonValueKind.Array)return list;
-        foreach(var item in arr.EnumerateArray()){var code=HttpJson.Str(item,"code").ToUpperInvariant();if(code.Length!=2)continue;var online=HttpJson.Long(item,"online",HttpJson.Long(item,"unique"));var flag=HttpJson.Str(item,"flag");if(string.IsNullOrWhiteSpace(flag))flag="https://flagcdn.com/w40/"+code.ToLowerInvariant()+".png";list.Add(new VisitorCountry{Code=code,Name=HttpJson.Str(item,"name",code),Flag=flag,Online=online});}
+        foreach(var item in arr.EnumerateArray()){var code=HttpJson.Str(item,"code").ToUpperInvariant();if(code.Length!=2)continue;var online=HttpJson.Long(item,"online",HttpJson.Long(item,"unique"));var flag=HttpJson.Str(item,"flag");if(string.IsNullOrWhiteSpace(flag))flag=AppState.Current.Config.FlagBase+code.ToLowerInvariant()+".png";list.Add(new VisitorCountry{Code=code,Name=HttpJson.Str(item,"name",code),Flag=flag,Online=online});}
         return list;
     }
 

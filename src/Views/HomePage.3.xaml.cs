@@ -245,8 +245,8 @@ public sealed partial class HomePage : Page
 
         // The slots are filled one after the other, so slot B waits for slot A's image or web view
         // to finish.
-        await FillAppAdAsync(AdSlotA, AdImageA, AdWebA, AdFallbackA, banners.WindowsA);
-        await FillAppAdAsync(AdSlotB, AdImageB, AdWebB, AdFallbackB, banners.WindowsB);
+        await LoadMediaAsync(AdSlotA, banners.WindowsA, AdImageA, AdWebA, AdFallbackA);
+        await LoadMediaAsync(AdSlotB, banners.WindowsB, AdImageB, AdWebB, AdFallbackB);
     }
 
     private static async Task FillAppAdAsync(FrameworkElement slot, Image img, WebView2 web, UIElement fallback,
@@ -295,6 +295,8 @@ public sealed partial class HomePage : Page
         slot.Tag = ad.LinkURL;
         slot.Visibility = Visibility.Visible;
     }
+
+    private static Task InitializeWebViewAsync(WebView2 web) => web.EnsureCoreWebView2Async().AsTask();
 
     private void AdSlot_Tapped(object sender, TappedRoutedEventArgs e)
     {
@@ -360,10 +362,8 @@ public sealed partial class HomePage : Page
 
     private async Task LoadWaitBarAsync()
     {
-        // GetAdmission runs on a worker thread. Painting happens after the await, back on the
-        // calling context.
-        var stats = await Task.Run(() => new AdmissionClient(Prefs).GetAdmission());
-        PaintWaitBar(stats);
+        // The admission fetch and painting live in RefreshWaitStatsAsync.
+        await RefreshWaitStatsAsync();
     }
 
     // Pulses the wait indicator; started once.

@@ -19,6 +19,7 @@ namespace BelveDex.Win.Views
             var boolToVis = FindConverter("BoolToVis");
 
             var card = new WatchCardBorder();
+            card.Tapped += MatchCard_Tapped;
             // A null path binds Tag to the DataContext object itself, so the card carries its
             // whole match item rather than one property of it.
             Bind(card, FrameworkElement.TagProperty, null, BindingMode.OneWay);
@@ -95,6 +96,7 @@ namespace BelveDex.Win.Views
 
             // Request button
             var requestButton = new HandButton();
+            requestButton.Click += Request_Click;
             // As on the card, Tag receives the whole bound item, so whoever handles the button can
             // tell which match was requested.
             Bind(requestButton, FrameworkElement.TagProperty, null, BindingMode.OneWay);
@@ -187,6 +189,15 @@ namespace BelveDex.Win.Views
             body.Children.Add(awayRow);
 
             return card;
+        }
+
+        /// <summary>Each EventList container shows its match as a card from CreateMatchCard.</summary>
+        private void EventList_ContainerContentChanging(ListViewBase sender, ContainerContentChangingEventArgs args)
+        {
+            if (args.InRecycleQueue) return;
+            if (args.ItemContainer.Content is not WatchCardBorder card) args.ItemContainer.Content = card = CreateMatchCard();
+            card.DataContext = args.Item;
+            args.Handled = true;
         }
 
         /// <summary>

@@ -122,5 +122,16 @@ namespace BelveDex.Win.Views
 
         private static DataTemplate CreateLeagueGroupTemplate() =>
             (DataTemplate)XamlReader.Load(LeagueGroupTemplateXaml);
+
+        /// <summary>A tap on a group's header row toggles the group (the row's parent carries the group).</summary>
+        private void LeagueList_ContainerContentChanging(ListViewBase sender, ContainerContentChangingEventArgs args)
+        {
+            if (args.InRecycleQueue || args.ItemContainer.ContentTemplateRoot is not Border { Child: Grid { Children: [_, Grid header] } }) return;
+            header.Tapped -= LeagueHeaderRow_Tapped;
+            header.Tapped += LeagueHeaderRow_Tapped;
+        }
+
+        private void LeagueHeaderRow_Tapped(object sender, Microsoft.UI.Xaml.Input.TappedRoutedEventArgs e) =>
+            LeagueHeader_Tapped(((FrameworkElement)sender).Parent, e);
     }
 }

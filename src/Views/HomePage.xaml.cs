@@ -35,6 +35,7 @@ public sealed partial class HomePage : Page
     public HomePage()
     {
         InitializeComponent();
+        LeagueList.ItemTemplate = CreateLeagueGroupTemplate();
         _clock.Tick += (_, _) =>
         {
             PaintClock();
