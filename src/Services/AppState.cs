@@ -19,8 +19,6 @@ public sealed class AppConfig
 /// guest session and the admin policy, which is synced from the server every few seconds.</summary>
 public sealed class AppState
 {
-    public static AppState Current { get; } = new();
-
     internal static readonly string Folder = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BelveDex");
     internal static readonly JsonSerializerOptions Json = new()
@@ -29,6 +27,8 @@ public sealed class AppState
         PropertyNameCaseInsensitive = true,
         WriteIndented = true,
     };
+    // Declared after the statics above, which its constructor reads.
+    public static AppState Current { get; } = new();
 
     public AppConfig Config { get; } = Load<AppConfig>("settings.json") ?? new();
     public DeviceIds Ids { get; }
