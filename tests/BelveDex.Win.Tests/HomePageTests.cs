@@ -156,7 +156,7 @@ public class HomePageTests
         await Until(() => row.Children.OfType<Image>().All(i => i.Source != null) && row.Children.Count == 6);
         Assert.Equal("(15)", row.Children.OfType<TextBlock>().Single(t => (string)t.Tag == "BD").Text);
         SolidColorBrush Dot() => (SolidColorBrush)Find<Microsoft.UI.Xaml.Shapes.Ellipse>(page, "WaitDot").Fill;
-        Assert.Equal(113, Dot().Color.G);
+        await Until(() => Dot().Color.G == 113);
         await Admin("/admin/admission", """{ "paused": true }""");
         try { await Until(() => Dot().Color.R == 159); }
         finally { await Admin("/admin/admission", """{ "paused": false }"""); }
