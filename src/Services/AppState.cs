@@ -87,11 +87,7 @@ public sealed class AppState
     public async Task EnsureSessionAsync()
     {
         if (!string.IsNullOrWhiteSpace(Session?.SessionToken)) return;
-        try
-        {
-            Session = await new IdentityClient().GuestAsync(IdentityBase, Ids.DeviceId).ConfigureAwait(false);
-            MergeProfileFromSession(Session);
-        }
+        try { Session = await new IdentityClient().GuestAsync(IdentityBase, Ids.DeviceId).ConfigureAwait(false); }
         catch (Exception ex) { AppLog.Error("guest-session", ex); }
     }
 
