@@ -98,7 +98,7 @@ public class HomePageTests
         Assert.All(Groups(), g => Assert.Equal("Cricket", g.Sport));
 
         var group = LeagueGroups.ForDate(Get<List<MatchEvent>>(page, "_leagueEvents"), ContentTimes.TodayKey()).First();
-        var root = (FrameworkElement)Call<DataTemplate>(page, "CreateLeagueGroupTemplate").LoadContent();
+        var root = (FrameworkElement)Find<ListView>(page, "LeagueList").ItemTemplate.LoadContent();
         root.DataContext = group;
         var body = (Grid)((Border)root).Child;
         var rows = body.Children.OfType<ItemsControl>().Single();
