@@ -128,9 +128,7 @@ public sealed partial class MainWindow : Window
         IsPlayerOpen = true;
         PlayerTitle.Text = ev.Matchup;
         PlayerChannel.Text = ev.ChannelName;
-        var api = AppState.Current.Config.ApiBase;
-        if (string.IsNullOrWhiteSpace(api)) api = "https://content.example";
-        var key = await new ContentClient().EventStreamAsync(api, ev.Slug);
+        var key = await new ContentClient().EventStreamAsync(AppState.Current.ContentBase, ev.Slug);
         if (string.IsNullOrWhiteSpace(key)) key = ev.StreamKey;
         if (flow != _flow) return;
         Player.Source = MediaSource.CreateFromUri(new Uri(AppState.Current.Config.MediaBase + Uri.EscapeDataString(key)));

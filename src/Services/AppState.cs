@@ -53,7 +53,9 @@ public sealed class AppState
         }
     }
 
-    public string PolicyUrl => Config.HubBase.TrimEnd('/') + "/v1/public/app-policy?platform=windows";
+    /// <summary>The content API, or its own address when the settings leave it blank.</summary>
+    public string ContentBase => string.IsNullOrWhiteSpace(Config.ApiBase) ? "https://content.example" : Config.ApiBase;
+    /// <summary>The identity API, or its own address when the settings leave it blank.</summary>
     public string IdentityBase => string.IsNullOrWhiteSpace(Config.ApiBase) ? "https://api.example" : Config.ApiBase;
 
     /// <summary>First policy sync and guest session (each waited on for at most 3 s), then a policy
@@ -72,7 +74,7 @@ public sealed class AppState
     {
         try
         {
-            using var doc = await HttpJson.GetAsync(PolicyUrl).ConfigureAwait(false);
+            using var doc = await HttpJson.GetAsync(Config.HubBase.TrimEnd('/') + "/v1/public/app-policy?platform=windows").ConfigureAwait(false);
             var data = doc.RootElement.TryGetProperty("data", out var d) ? d : doc.RootElement;
             var fresh = data.Deserialize<WindowsPolicy>(Json) ?? new();
             fresh.PublicPages ??= new();

@@ -27,7 +27,7 @@ public static class ContentTimes
     public static string FormatDayLabel(string key)
     {
         var day = Parse(key);
-        var today = Parse(TodayKey());
+        var today = InZone(DateTimeOffset.Now).Date;
         return (day - today).Days switch
         {
             0 => "Today",

@@ -15,8 +15,7 @@ public sealed partial class HomePage : Page {
             EmptyText.Visibility = Visibility.Collapsed;
         }
         try {
-            var api = AppState.Current.Config.ApiBase;
-            if (string.IsNullOrWhiteSpace(api)) api = "https://content.example";
+            var api = AppState.Current.ContentBase;
             var client = new ContentClient();
             var liveTask = client.LiveAsync(api);
             var upTask = client.UpcomingAsync(api);

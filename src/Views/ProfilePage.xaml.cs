@@ -101,9 +101,7 @@ public sealed partial class ProfilePage : Page
         StatusText.Text = "Saved on this PC…";
 
         var guestToken = state.Session?.SessionToken ?? "";
-        var apiBase = state.Config.ApiBase;
-        if (string.IsNullOrWhiteSpace(apiBase))
-            apiBase = "https://api.example";
+        var apiBase = state.IdentityBase;
 
         // The upgrade is only attempted with a session token and an email and phone that pass the
         // local shape checks. Otherwise the edit stays local-only.
