@@ -29,6 +29,11 @@ public class HomePageTests
     [Fact]
     public Task AppOpensOnHomeAtTheAdminStartTabWithItsHeaderAndKeptIds() => OnUi(async () =>
     {
+        await HomeAsync();
+        // The program waits at most 3 s for the first policy sync; a home page opened after it starts
+        // at the admin start tab whichever tab an earlier test left showing.
+        await AppState.Current.SyncPolicyAsync();
+        Click(Find<Button>((FrameworkElement)App.MainWindow!.Content, "ProfileBtn"));
         var page = await HomeAsync();
         Assert.Equal("upcoming", Get<string>(page, "_tab"));
         Assert.Equal("Live cricket and football", Find<TextBlock>(page, "HeroSubtitle").Text);
