@@ -299,6 +299,7 @@ public sealed class MatchEvent : INotifyPropertyChanged
             Changed(nameof(CanWatch)); Changed(nameof(WatchChipVisible)); Changed(nameof(WatchText)); Changed(nameof(WatchGlyph));
             Changed(nameof(WatchChipBackground)); Changed(nameof(WatchChipForeground)); Changed(nameof(WatchChipBorder)); Changed(nameof(CardBackground)); Changed(nameof(CardBorder)); Changed(nameof(CardAccent));
             Changed(nameof(CanRequest)); Changed(nameof(RequestVisible));
+            Changed(nameof(HasChannel)); Changed(nameof(WatchGlyphColor)); Changed(nameof(StatusLabel)); Changed(nameof(ScoreOrVs));
         }
         // StartsAt changes raise no event here. The next TickClock picks them up.
         if (StartsAt != src.StartsAt) StartsAt = src.StartsAt;

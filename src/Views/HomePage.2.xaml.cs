@@ -244,9 +244,8 @@ public sealed partial class HomePage : Page {
         // An empty key means "All", and its badge shows every group for the date regardless of
         // sport.
         var tabs = new[] { ("", "All"), ("football", "Football"), ("cricket", "Cricket") };
-        // The chips are rebuilt only when the sport, date or group count changes. A count change
-        // within the same total does not refresh the badges.
-        var fp = _leagueSport + "|" + _leagueDateKey + "|" + groups.Count;
+        // The chips are rebuilt only when the sport, date or the groups' sports change.
+        var fp = _leagueSport + "|" + _leagueDateKey + "|" + string.Join(",", groups.Select(g => g.SportSlug + "/" + g.Sport));
         if (fp == _leagueSportsFp && LeagueSportRow.Children.Count > 0) return;
         _leagueSportsFp = fp;
         LeagueSportRow.Children.Clear();

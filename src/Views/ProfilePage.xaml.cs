@@ -82,10 +82,6 @@ public sealed partial class ProfilePage : Page
         state.Profile.DisplayName = name;
         state.Profile.Email = email;
         state.Profile.Phone = phone;
-        // The length test is enough here because any non-empty password has already passed the
-        // 8–72 check above. A blank password leaves HasPassword unchanged and never clears it.
-        if (pw.Length >= 8)
-            state.Profile.HasPassword = true;
 
         if (string.IsNullOrWhiteSpace(state.Profile.AccountType))
             state.Profile.AccountType = "guest";
@@ -129,6 +125,11 @@ public sealed partial class ProfilePage : Page
             // The session is replaced before the profile is merged from it, so later reads of
             // state.Session see the upgraded account.
             state.Session = updated;
+            // The length test is enough here because any non-empty password has already passed the
+            // 8–72 check above and has now reached the server. A blank password leaves HasPassword
+            // unchanged and never clears it.
+            if (pw.Length >= 8)
+                state.Profile.HasPassword = true;
             state.MergeProfileFromSession(updated);
 
             TypeLine.Text = string.Equals(state.Profile.AccountType, "member", StringComparison.OrdinalIgnoreCase)

@@ -144,6 +144,11 @@ public class HomePageTests
             await Admin("/admin/events/city-fc-vs-rovers", """{ "has_stream": false }""");
             await Until(() => Texts(card).Contains("Not stream"));
 
+            var ended = new MatchEvent { Slug = "ended", Status = "live", HasStream = true, ChannelName = "Sports 9" };
+            var channel = Tree(Card(page, ended)).OfType<Border>().Single(b => (b.Child as TextBlock)?.Text == "Sports 9");
+            ended.Patch(new MatchEvent { Slug = "ended", Status = "completed" });
+            Assert.Equal(Visibility.Collapsed, channel.Visibility);
+
             var harbour = (await ShowTab(page, "TabUpcoming", 5)).Single(e => e.Slug == "harbour-vs-valley");
             await new ContentClient().RequestMatchAsync("", "harbour-vs-valley", "another-device");
             await Until(() => harbour.RequestCount == 6);

@@ -99,9 +99,9 @@ public class WatchAndProfileTests
         var identity = new IdentityClient();
         var other = await identity.GuestAsync(Url, "another-device");
         await identity.UpgradeAsync(Url, other.SessionToken, "Bob", "bob@example.org", "+8801711000009", "");
-        Fill("Ann Lee", "BOB@example.org", "+880 1711-000001", "");
+        Fill("Ann Lee", "BOB@example.org", "+880 1711-000001", "secret123");
         await Until(() => status.Text == "That email or phone is already in use.");
-        Assert.Equal(("Ann Lee", "+8801711000001"), (AppState.Current.Profile.DisplayName, AppState.Current.Profile.Phone));
+        Assert.Equal(("Ann Lee", "+8801711000001", false), (AppState.Current.Profile.DisplayName, AppState.Current.Profile.Phone, AppState.Current.Profile.HasPassword));
 
         Fill("Ann Lee", "ann@example.org", "+8801711000001", "secret123");
         await Until(() => status.Text.StartsWith("Profile saved. Recovery code (shown once): "));
