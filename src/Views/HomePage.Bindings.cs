@@ -7,7 +7,7 @@ using BelveDex.Win.Models;
 
 namespace BelveDex.Win.Views;
 
-// What the XAML compiler writes beside the x:Bind match-card class in HomePage.5.xaml.cs.
+// What the XAML compiler writes beside the x:Bind match-card class in HomePage.MatchCardBindings.cs.
 public sealed partial class HomePage
 {
     /// <summary>No page-level element takes a connection id; the card's ids (52–79) go to its bindings.</summary>
