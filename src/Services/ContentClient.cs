@@ -413,19 +413,19 @@ public sealed class ContentClient
 
     public async Task<AppBanners> AppBannersAsync()
     {
-        var outB = new AppBanners();
+        var banners = new AppBanners();
         try
         {
             using var doc = await HttpJson.GetAsync(
                 Hub + "/v1/public/ads/app-banners?device=windows").ConfigureAwait(false);
             var data = doc.RootElement.TryGetProperty("data", out var d) ? d : doc.RootElement;
-            outB.Enabled = HttpJson.Bool(data, "enabled", true);
-            outB.WindowsEnabled = HttpJson.Bool(data, "windows_enabled", true);
-            outB.WindowsA = ParseAppCreative(data, "windows_a");
-            outB.WindowsB = ParseAppCreative(data, "windows_b");
+            banners.Enabled = HttpJson.Bool(data, "enabled", true);
+            banners.WindowsEnabled = HttpJson.Bool(data, "windows_enabled", true);
+            banners.WindowsA = ParseAppCreative(data, "windows_a");
+            banners.WindowsB = ParseAppCreative(data, "windows_b");
         }
         catch (Exception ex) { AppLog.Error("app-banners", ex); }
-        return outB;
+        return banners;
     }
 
     static AppBannerCreative ParseAppCreative(JsonElement data, string key)

@@ -8,7 +8,7 @@ namespace BelveDex.Win.Services;
 /// </summary>
 public sealed class WaitingRoomClient
 {
-    private string Web => AppState.Current.Config.AdmissionBase.TrimEnd('/') + "/api/admission";
+    private string AdmissionApi => AppState.Current.Config.AdmissionBase.TrimEnd('/') + "/api/admission";
 
     /// <summary>
     /// Returns null instead of throwing, so callers must handle a missing result when presence
@@ -19,7 +19,7 @@ public sealed class WaitingRoomClient
         try
         {
             var body = JsonSerializer.Serialize(new { device_id = AppState.Current.Ids.DeviceId, role, platform = "win" });
-            using var doc = await HttpJson.PostAsync($"{Web}/presence", body).ConfigureAwait(false);
+            using var doc = await HttpJson.PostAsync($"{AdmissionApi}/presence", body).ConfigureAwait(false);
             return ParseStats(doc.RootElement);
         }
         catch (Exception ex) { AppLog.Error("presence", ex); return null; }
@@ -30,14 +30,14 @@ public sealed class WaitingRoomClient
         try
         {
             var body = JsonSerializer.Serialize(new { device_id = AppState.Current.Ids.DeviceId });
-            using var doc = await HttpJson.PostAsync($"{Web}/presence/leave", body).ConfigureAwait(false);
+            using var doc = await HttpJson.PostAsync($"{AdmissionApi}/presence/leave", body).ConfigureAwait(false);
         }
         catch (Exception ex) { AppLog.Error("presence-leave", ex); }
     }
 
     public async Task<AdmissionStats> StatsAsync(bool refreshCountries = false)
     {
-        using var doc = await HttpJson.GetAsync($"{Web}/stats").ConfigureAwait(false);
+        using var doc = await HttpJson.GetAsync($"{AdmissionApi}/stats").ConfigureAwait(false);
         return ParseStats(doc.RootElement);
     }
 
@@ -103,13 +103,13 @@ public sealed class WaitingRoomClient
     public async Task<WaitingTicket> WatchAsync(string eventSlug, string deviceId)
     {
         var body = JsonSerializer.Serialize(new { event_slug = eventSlug, device_id = deviceId, session_id = "win:" + deviceId });
-        using var doc = await HttpJson.PostAsync($"{Web}/watch", body).ConfigureAwait(false);
+        using var doc = await HttpJson.PostAsync($"{AdmissionApi}/watch", body).ConfigureAwait(false);
         return Parse(doc.RootElement);
     }
 
     public async Task<WaitingTicket> TicketAsync(string ticketId)
     {
-        using var doc = await HttpJson.GetAsync($"{Web}/ticket/{Uri.EscapeDataString(ticketId)}").ConfigureAwait(false);
+        using var doc = await HttpJson.GetAsync($"{AdmissionApi}/ticket/{Uri.EscapeDataString(ticketId)}").ConfigureAwait(false);
         return Parse(doc.RootElement);
     }
 
@@ -119,7 +119,7 @@ public sealed class WaitingRoomClient
     public async Task HeartbeatAsync(string ticketId, string deviceId)
     {
         var body = JsonSerializer.Serialize(new { device_id = deviceId });
-        using var doc = await HttpJson.PostAsync($"{Web}/ticket/{Uri.EscapeDataString(ticketId)}/heartbeat", body).ConfigureAwait(false);
+        using var doc = await HttpJson.PostAsync($"{AdmissionApi}/ticket/{Uri.EscapeDataString(ticketId)}/heartbeat", body).ConfigureAwait(false);
     }
 
     /// <summary>
@@ -130,7 +130,7 @@ public sealed class WaitingRoomClient
         try
         {
             var body = JsonSerializer.Serialize(new { device_id = deviceId });
-            using var doc = await HttpJson.PostAsync($"{Web}/ticket/{Uri.EscapeDataString(ticketId)}/leave", body).ConfigureAwait(false);
+            using var doc = await HttpJson.PostAsync($"{AdmissionApi}/ticket/{Uri.EscapeDataString(ticketId)}/leave", body).ConfigureAwait(false);
         }
         catch (Exception ex) { AppLog.Error("wait-leave", ex); }
     }

@@ -372,19 +372,19 @@ public sealed partial class HomePage : Page
         // A second call would stack another storyboard on the same targets, so the first one is
         // kept.
         if (_waitPulse is not null) return;
-        var stroke = new Microsoft.UI.Xaml.Media.Animation.DoubleAnimation
+        var growX = new Microsoft.UI.Xaml.Media.Animation.DoubleAnimation
         {
             From = 1.0, To = 1.9, AutoReverse = true,
             Duration = new Microsoft.UI.Xaml.Duration(TimeSpan.FromMilliseconds(900)),
             RepeatBehavior = Microsoft.UI.Xaml.Media.Animation.RepeatBehavior.Forever,
         };
-        var fade = new Microsoft.UI.Xaml.Media.Animation.DoubleAnimation
+        var growY = new Microsoft.UI.Xaml.Media.Animation.DoubleAnimation
         {
             From = 1.0, To = 1.9, AutoReverse = true,
             Duration = new Microsoft.UI.Xaml.Duration(TimeSpan.FromMilliseconds(900)),
             RepeatBehavior = Microsoft.UI.Xaml.Media.Animation.RepeatBehavior.Forever,
         };
-        var ring = new Microsoft.UI.Xaml.Media.Animation.DoubleAnimation
+        var ringFade = new Microsoft.UI.Xaml.Media.Animation.DoubleAnimation
         {
             From = 0.42, To = 0.08, AutoReverse = true,
             Duration = new Microsoft.UI.Xaml.Duration(TimeSpan.FromMilliseconds(900)),
@@ -392,16 +392,16 @@ public sealed partial class HomePage : Page
         };
         // Scale X and Y pulse between 1.0 and 1.9 while the ring opacity swings between 0.42 and
         // 0.08, all on the same 900 ms cycle, so they stay in step.
-        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTarget(stroke, WaitPulseScale);
-        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTargetProperty(stroke, "ScaleX");
-        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTarget(fade, WaitPulseScale);
-        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTargetProperty(fade, "ScaleY");
-        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTarget(ring, WaitPulseRing);
-        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTargetProperty(ring, "Opacity");
+        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTarget(growX, WaitPulseScale);
+        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTargetProperty(growX, "ScaleX");
+        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTarget(growY, WaitPulseScale);
+        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTargetProperty(growY, "ScaleY");
+        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTarget(ringFade, WaitPulseRing);
+        Microsoft.UI.Xaml.Media.Animation.Storyboard.SetTargetProperty(ringFade, "Opacity");
         _waitPulse = new Microsoft.UI.Xaml.Media.Animation.Storyboard();
-        _waitPulse.Children.Add(stroke);
-        _waitPulse.Children.Add(fade);
-        _waitPulse.Children.Add(ring);
+        _waitPulse.Children.Add(growX);
+        _waitPulse.Children.Add(growY);
+        _waitPulse.Children.Add(ringFade);
         _waitPulse.Begin();
     }
 
@@ -481,10 +481,7 @@ public sealed partial class HomePage : Page
         // Flags are fetched only after every row has been added, so the counts appear at once.
         // Each flag is awaited in turn, in the same order as the images list.
         for (int i = 0; i < countries.Count; i++)
-        {
-            var img = images[i];
-            img.Source = await LogoCache.LoadAsync(countries[i].Flag);
-        }
+            images[i].Source = await LogoCache.LoadAsync(countries[i].Flag);
     }
 
     // MARK: Clock

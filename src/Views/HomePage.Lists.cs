@@ -26,15 +26,11 @@ public sealed partial class HomePage : Page {
             // All six fetches run concurrently. If any one faults, WhenAll throws and nothing
             // below runs, so the lists stay as they were before this refresh.
             await Task.WhenAll(liveTask, upTask, resTask, reqTask, countTask, namesTask);
-            var live = liveTask.Result;
-            var up = upTask.Result;
-            var results = resTask.Result;
-            var reqs = reqTask.Result;
-            MergeList(_live, live);
-            MergeList(_upcoming, up);
-            MergeList(_results, results);
+            MergeList(_live, liveTask.Result);
+            MergeList(_upcoming, upTask.Result);
+            MergeList(_results, resTask.Result);
             // Requests keep locally flagged rows that the server has not returned yet.
-            MergeList(_requests, reqs, keepLocal: true);
+            MergeList(_requests, reqTask.Result, keepLocal: true);
             var counts = countTask.Result;
             ApplyCounts(_upcoming, counts);
             ApplyCounts(_requests, counts);
@@ -265,11 +261,11 @@ public sealed partial class HomePage : Page {
         var content = new StackPanel {
             Orientation = Orientation.Horizontal, Spacing = 8,
         };
-        var metrics = new SportGlyphView {
+        var glyph = new SportGlyphView {
             Sport = label, Width = 14, Height = 14, GlyphColor = fg,
             VerticalAlignment = VerticalAlignment.Center
         };
-        content.Children.Add(metrics);
+        content.Children.Add(glyph);
         content.Children.Add(new TextBlock {
             Text = label, FontSize = 12, FontWeight = Microsoft.UI.Text.FontWeights.SemiBold,
             Foreground = new Microsoft.UI.Xaml.Media.SolidColorBrush(fg),

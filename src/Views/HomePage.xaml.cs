@@ -27,7 +27,7 @@ public sealed partial class HomePage : Page
     private Storyboard? _waitPulse;
     private List<MatchEvent> _live = new(), _upcoming = new(), _results = new(), _requests = new(), _leagueEvents = new();
     private List<LeagueGroup> _leagues = new();
-    private Microsoft.UI.Xaml.Controls.Flyout? _leagueDateFlyout;
+    private Flyout? _leagueDateFlyout;
     private string _boundFp = "", _leagueSportsFp = "";
     private string _sportsFp = "", _countryFp = "";
     private bool _waitBusy;

@@ -160,12 +160,12 @@ public sealed partial class ProfilePage : Page
     }
 
     private static bool LooksEmail(string v) =>
-        System.Text.RegularExpressions.Regex.IsMatch(
+        Regex.IsMatch(
             v.ToLowerInvariant(),
             @"^[a-z0-9._%+\-]+@[a-z0-9.\-]+\.[a-z]{2,}$");
 
     private static bool LooksPhone(string v) =>
-        System.Text.RegularExpressions.Regex.IsMatch(v, @"^\+?[0-9]{8,16}$");
+        Regex.IsMatch(v, @"^\+?[0-9]{8,16}$");
 
     private static string Friendly(Exception ex)
     {

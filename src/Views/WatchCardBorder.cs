@@ -90,26 +90,26 @@ public sealed class WatchCardBorder : Grid
 
         // A 1.2% growth, so a 300-pixel-wide card gains about 3.6 pixels.
         var to = hover ? 1.012 : 1.0;
-        var anim = new DoubleAnimation
+        var growX = new DoubleAnimation
         {
             To = to,
             Duration = TimeSpan.FromMilliseconds(180),
             EasingFunction = new CubicEase { EasingMode = EasingMode.EaseOut },
         };
-        Storyboard.SetTarget(anim, _scale);
-        Storyboard.SetTargetProperty(anim, "ScaleX");
-        var anim2 = new DoubleAnimation
+        Storyboard.SetTarget(growX, _scale);
+        Storyboard.SetTargetProperty(growX, "ScaleX");
+        var growY = new DoubleAnimation
         {
             To = to,
             Duration = TimeSpan.FromMilliseconds(180),
             EasingFunction = new CubicEase { EasingMode = EasingMode.EaseOut },
         };
-        Storyboard.SetTarget(anim2, _scale);
-        Storyboard.SetTargetProperty(anim2, "ScaleY");
+        Storyboard.SetTarget(growY, _scale);
+        Storyboard.SetTargetProperty(growY, "ScaleY");
 
         var sb = new Storyboard();
-        sb.Children.Add(anim);
-        sb.Children.Add(anim2);
+        sb.Children.Add(growX);
+        sb.Children.Add(growY);
         sb.Begin();
         Translation = new Vector3(0f, 0f, hover ? 24f : 10f);
     }
