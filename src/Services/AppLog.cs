@@ -4,7 +4,7 @@ using System.IO;
 namespace BelveDex.Win.Services;
 
 /// <summary>
-/// Logs en LocalApplicationData\BelveDex\diag.log (rotation simple à 2 Mo).
+/// Logs to LocalApplicationData\BelveDex\diag.log, with a simple rotation at 2 MB.
 /// </summary>
 public static class AppLog
 {
@@ -39,6 +39,6 @@ public static class AppLog
                 }
             }
         }
-        catch { /* les logs ne doivent jamais crasher l'app */ }
+        catch { /* logging must never crash the app */ }
     }
 }

@@ -4,8 +4,8 @@ using Windows.System;
 namespace BelveDex.Win.Services;
 
 /// <summary>
-/// تفتح روابط التواصل الثلاثة (Telegram / Facebook / WhatsApp) من إعدادات التطبيق،
-/// أو الرابط المُمرَّر مباشرة.
+/// Opens one of the three social links (Telegram / Facebook / WhatsApp) from the app settings,
+/// or the URL passed in directly.
 /// </summary>
 public static class SocialLinks
 {
