@@ -38,7 +38,18 @@ public sealed class MatchEvent : INotifyPropertyChanged
     /// This notifies every property whose value depends on CanWatch or CanRequest. A new property
     /// that reads HasStream must be added to this list, or bound views will not refresh.
     /// </summary>
-    public bool HasStream { get => _hasStream; set { if (_hasStream == value) return; _hasStream = value; Changed("HasStream"); Changed("IsFinished"); Changed("CanWatch"); Changed("WatchChipVisible"); Changed("WatchText"); Changed("WatchGlyph"); Changed("WatchGlyphColor"); Changed("WatchChipBackground"); Changed("WatchChipForeground"); Changed("WatchChipBorder"); Changed("CardBackground"); Changed("CardBorder"); Changed("CardAccent"); Changed("CanRequest"); Changed("RequestVisible"); Changed("HasChannel"); } }
+    public bool HasStream
+    {
+        get => _hasStream;
+        set
+        {
+            if (_hasStream == value) return;
+            _hasStream = value;
+            Changed("HasStream"); Changed("IsFinished"); Changed("CanWatch"); Changed("WatchChipVisible"); Changed("WatchText"); Changed("WatchGlyph");
+            Changed("WatchGlyphColor"); Changed("WatchChipBackground"); Changed("WatchChipForeground"); Changed("WatchChipBorder");
+            Changed("CardBackground"); Changed("CardBorder"); Changed("CardAccent"); Changed("CanRequest"); Changed("RequestVisible"); Changed("HasChannel");
+        }
+    }
     public string ChannelName { get; set; } = "";
     public string Poster { get; set; } = "";
     public string HomeLogo { get; set; } = "";

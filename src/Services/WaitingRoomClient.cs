@@ -94,9 +94,18 @@ public sealed class WaitingRoomClient
     public async Task<List<VisitorCountry>> CountriesAsync()
     {
         using var doc = await HttpJson.GetAsync(AppState.Current.Config.AdmissionBase.TrimEnd('/') + "/api/visitor-countries/live?limit=12").ConfigureAwait(false);
-        var root= doc.RootElement; var list=new List<VisitorCountry>();
-        if(!root.TryGetProperty("items",out var arr)||arr.ValueKind!=JsonValueKind.Array)return list;
-        foreach(var item in arr.EnumerateArray()){var code=HttpJson.Str(item,"code").ToUpperInvariant();if(code.Length!=2)continue;var online=HttpJson.Long(item,"online",HttpJson.Long(item,"unique"));var flag=HttpJson.Str(item,"flag");if(string.IsNullOrWhiteSpace(flag))flag=AppState.Current.Config.FlagBase+code.ToLowerInvariant()+".png";list.Add(new VisitorCountry{Code=code,Name=HttpJson.Str(item,"name",code),Flag=flag,Online=online});}
+        var root = doc.RootElement;
+        var list = new List<VisitorCountry>();
+        if (!root.TryGetProperty("items", out var arr) || arr.ValueKind != JsonValueKind.Array) return list;
+        foreach (var item in arr.EnumerateArray())
+        {
+            var code = HttpJson.Str(item, "code").ToUpperInvariant();
+            if (code.Length != 2) continue;
+            var online = HttpJson.Long(item, "online", HttpJson.Long(item, "unique"));
+            var flag = HttpJson.Str(item, "flag");
+            if (string.IsNullOrWhiteSpace(flag)) flag = AppState.Current.Config.FlagBase + code.ToLowerInvariant() + ".png";
+            list.Add(new VisitorCountry { Code = code, Name = HttpJson.Str(item, "name", code), Flag = flag, Online = online });
+        }
         return list;
     }
 
