@@ -97,7 +97,6 @@ public sealed partial class ProfilePage : Page
         StatusText.Text = "Saved on this PC…";
 
         var guestToken = state.Session?.SessionToken ?? "";
-        var apiBase = state.IdentityBase;
 
         // The upgrade is only attempted with a session token and an email and phone that pass the
         // local shape checks. Otherwise the edit stays local-only.
@@ -115,7 +114,7 @@ public sealed partial class ProfilePage : Page
         try
         {
             var (updated, recovery) = await new IdentityClient().UpgradeAsync(
-                apiBase,
+                state.IdentityBase,
                 guestToken,
                 name,
                 email,
